@@ -564,7 +564,7 @@ namespace SignOfflineV2._0
                         if (pathOutput.Equals(Path.GetDirectoryName(arrFileInput[0])))
                         {
                             DialogResult result1 = MessageBox.Show("Bạn phải chọn thư mục khác với thư mục hiện tại. Bạn có muốn tiếp tục không?", "Nhắc nhở!", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
-                            if (result1 == DialogResult.No) break;
+                            if (result1 == DialogResult.No) return;
                         }
                         else break;
                     }
