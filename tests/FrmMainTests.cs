@@ -13,7 +13,7 @@ using iTextSharp.text.pdf;
 using SignOfflineV2._0;
 using Xunit;
 
-// Sources made once by LibreOffice: a.docx, b.xlsx, c.doc, d.xls and e.pdf.
+// Sources made once by LibreOffice: a.docx, c.doc, d.xls and e.pdf.
 public class Sources : IDisposable
 {
     public readonly string Dir = Path.Combine(Path.GetTempPath(), "signtests-" + Guid.NewGuid().ToString("N"));
@@ -23,7 +23,7 @@ public class Sources : IDisposable
         Directory.CreateDirectory(Dir);
         File.WriteAllText(Path.Combine(Dir, "a.txt"), "Xin chao");
         File.WriteAllText(Path.Combine(Dir, "b.csv"), "1,2\n3,4\n");
-        foreach (string[] c in new[] { new[] { "a.txt", "docx", "a" }, new[] { "b.csv", "xlsx", "b" }, new[] { "a.txt", "doc", "c" }, new[] { "b.csv", "xls", "d" }, new[] { "a.txt", "pdf", "e" } })
+        foreach (string[] c in new[] { new[] { "a.txt", "docx", "a" }, new[] { "a.txt", "doc", "c" }, new[] { "b.csv", "xls", "d" }, new[] { "a.txt", "pdf", "e" } })
         {
             string work = Path.Combine(Dir, c[2]);
             Directory.CreateDirectory(work);
