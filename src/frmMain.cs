@@ -386,7 +386,9 @@ namespace SignOfflineV2._0
                 while (true)
                 {
                     FolderBrowserDialog fd = new FolderBrowserDialog();
-                    fd.ShowDialog();
+                    // Cancelling the folder dialog cancels the batch: its empty path would put the outputs
+                    // at the root of the drive.
+                    if (fd.ShowDialog() != DialogResult.OK) return false;
                     pathOutput = fd.SelectedPath;
                     // The output folder must differ from the folder of the first input. Otherwise
                     // outputs with the same file name would overwrite the sources. Only the first
@@ -451,6 +453,10 @@ namespace SignOfflineV2._0
                 if (fileInput == null || fileInput.Length == 0) return;
                 // Lower-casing lets ".PDF" and ".Docx" match.
                 String typeFile = Path.GetExtension(fileInput).ToLowerInvariant();
+                // With no folder chosen, a source beside the executable is its own output, and writing it would
+                // empty it. It fails instead and stays as it was. A .doc or .xls gets a new name, so it is signed.
+                if (!typeFile.Equals(".doc") && !typeFile.Equals(".xls") && Path.GetFullPath(fileOutput).Equals(Path.GetFullPath(fileInput)))
+                    throw new IOException("Không thể ký đè lên file gốc " + fileInput);
 
                 if (typeFile.Equals(".pdf"))
                 {
@@ -494,8 +500,9 @@ namespace SignOfflineV2._0
                 // The input path is stored here, not the output, because a retry reads it back as
                 // the file to sign.
                 lsbTBai.Items.Add(fileInput);
-                // This removes any partial output, including a half-converted .docx or .xlsx.
-                if (File.Exists(fileOutput)) File.Delete(fileOutput);    
+                // This removes any partial output, including a half-converted .docx or .xlsx. An output
+                // that is the source itself (inputs beside the executable, no folder chosen) is kept.
+                if (File.Exists(fileOutput) && !Path.GetFullPath(fileOutput).Equals(Path.GetFullPath(fileInput))) File.Delete(fileOutput);    
             }
         }       
 
@@ -559,9 +566,10 @@ namespace SignOfflineV2._0
                     while (true)
                     {
                         FolderBrowserDialog fd = new FolderBrowserDialog();
-                        fd.ShowDialog();
+                        if (fd.ShowDialog() != DialogResult.OK) return;
                         pathOutput = fd.SelectedPath;
-                        if (pathOutput.Equals(Path.GetDirectoryName(arrFileInput[0])))
+                        // The retried file's own folder is compared, not the latest batch's.
+                        if (pathOutput.Equals(Path.GetDirectoryName(lsbTBai.SelectedItem.ToString())))
                         {
                             DialogResult result1 = MessageBox.Show("Bạn phải chọn thư mục khác với thư mục hiện tại. Bạn có muốn tiếp tục không?", "Nhắc nhở!", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
                             if (result1 == DialogResult.No) return;

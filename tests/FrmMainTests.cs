@@ -124,6 +124,19 @@ public class FrmMainTests : IClassFixture<Sources>, IDisposable
         Assert.Equal("1 0 1", Counts);
     }
 
+    // With no folder chosen, a source beside the executable is its own output: the signing fails and the source stays.
+    [Theory]
+    [InlineData("e.pdf")]
+    [InlineData("a.docx")]
+    public void SourceThatIsItsOwnOutputFailsAndIsKept(string name)
+    {
+        string input = Copy(name);
+        byte[] before = File.ReadAllBytes(input);
+        Call("signFile", input, src + "\\" + Path.GetFileName(input), cert);
+        Assert.Equal(before, File.ReadAllBytes(input));
+        Assert.Equal("1 0 1", Counts);
+    }
+
     [Theory]
     [InlineData("a.docx", ".docx")]
     [InlineData("c.doc", ".docx")]
