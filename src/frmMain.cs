@@ -409,9 +409,7 @@ namespace SignOfflineV2._0
         {
             // If the user declines to pick a folder, outputs go beside the executable.
             pathOutput = Path.GetDirectoryName(Application.ExecutablePath); 
-            Boolean flag;
-            flag = setPath();
-            if (!flag) return;
+            if (!setPath()) return;
 
             X509Certificate2 certificate = new Class1().GetCertificate();
             // Without a certificate, no file is touched and no counter changes.
