@@ -123,7 +123,7 @@ namespace SignOfflineV2._0
             this.btnHDSDung.Text = "Hướng dẫn sử dụng";
             this.btnHDSDung.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             this.btnHDSDung.UseVisualStyleBackColor = true;
-            this.btnHDSDung.Click += new System.EventHandler(this.btHepl_Click);
+            this.btnHDSDung.Click += new System.EventHandler(this.btHelp_Click);
             // 
             // label3
             // 
@@ -227,7 +227,7 @@ namespace SignOfflineV2._0
             this.ttTTBQuyen.Name = "ttTTBQuyen";
             this.ttTTBQuyen.Size = new System.Drawing.Size(57, 19);
             this.ttTTBQuyen.Text = "Liên hệ";
-            this.ttTTBQuyen.Click += new System.EventHandler(this.btHepl_Click);
+            this.ttTTBQuyen.Click += new System.EventHandler(this.btHelp_Click);
             // 
             // ctmTBai
             // 
@@ -512,7 +512,7 @@ namespace SignOfflineV2._0
             e.Handled = true;
         }
 
-        private void btHepl_Click(object sender, EventArgs e)
+        private void btHelp_Click(object sender, EventArgs e)
         {
             // One handler serves the contact label and the help button. Contact opens modally,
             // help does not.
@@ -524,9 +524,9 @@ namespace SignOfflineV2._0
             }
             else if (sender.Equals(btnHDSDung))
             {
-                frmHepl frmHepl = new frmHepl();
-                frmHepl.StartPosition = FormStartPosition.CenterScreen;
-                frmHepl.Show();
+                frmHelp frmHelp = new frmHelp();
+                frmHelp.StartPosition = FormStartPosition.CenterScreen;
+                frmHelp.Show();
             }
         }
 

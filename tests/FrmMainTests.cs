@@ -93,8 +93,8 @@ public class FrmMainTests : IClassFixture<Sources>, IDisposable
         Assert.NotNull(form.Icon);
         Assert.NotNull(Field<Button>("btnChonFile").Image);
         Assert.NotNull(Field<ToolStripMenuItem>("ttKLai").Image);
-        Call("btHepl_Click", Field<Button>("btnHDSDung"), EventArgs.Empty);
-        Form guide = Application.OpenForms.OfType<frmHepl>().Single();
+        Call("btHelp_Click", Field<Button>("btnHDSDung"), EventArgs.Empty);
+        Form guide = Application.OpenForms.OfType<frmHelp>().Single();
         guide.Close();
     }
 

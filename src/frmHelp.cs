@@ -5,11 +5,11 @@ using System.Windows.Forms;
 namespace SignOfflineV2._0
 {
     // Cửa sổ hướng dẫn sử dụng: mở từ nút "Hướng dẫn sử dụng".
-    public class frmHepl : Form
+    public class frmHelp : Form
     {
         private TextBox txtHDan;
 
-        public frmHepl()
+        public frmHelp()
         {
             InitializeComponent();
         }
@@ -32,11 +32,11 @@ namespace SignOfflineV2._0
                 "4. File ký thành công nằm ở danh sách bên trái, file ký thất bại ở danh sách bên phải; các số đếm nằm ở thanh trạng thái.\r\n" +
                 "5. Chọn một file trong danh sách thất bại, bấm chuột phải: \"Xóa\" để bỏ file khỏi danh sách, \"Ký lại\" để ký lại file đó.";
             // 
-            // frmHepl
+            // frmHelp
             // 
             this.ClientSize = new System.Drawing.Size(480, 200);
             this.Controls.Add(this.txtHDan);
-            this.Name = "frmHepl";
+            this.Name = "frmHelp";
             this.Text = "Hướng dẫn sử dụng";
             this.ResumeLayout(false);
             this.PerformLayout();
